@@ -16,7 +16,7 @@ public static class Coord2 {
         }
     }
 
-    public static Vector2 ToVec2(Vector3 v) {
+    public static Vector2 ToVec2(this Vector3 v) {
         return new Vector2(v.x, v.z);
     }
 

@@ -136,6 +136,11 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
 
     public void FadeOut()
     {
+        // The active source is swapped for the silent one, so updateVolume fades the music out
+        // over fadeDuration; the next ChangeMusic plays again.
+        timeSinceMusicChanged = Time.time;
+        activeAudioSource = activeAudioSource == primaryAudioSource ? secondaryAudioSource : primaryAudioSource;
+        activeAudioSource.Stop();
     }
 
     public void PlayClip(AudioClip clip)
@@ -178,8 +183,8 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
     {
         // Both volumes come from the same elapsed fraction: one second after a change, (1 / 2)
         // gives 0.5, so the active source is at 0.5 and the other at 0.5; after two seconds they
-        // are at 1 and 0.
-        activeAudioSource.volume = Mathf.Lerp(0f, 1f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration));
+        // are at 1 and 0. The active source is then scaled by desiredVolume.
+        activeAudioSource.volume = Mathf.Lerp(0f, 1f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration)) * desiredVolume;
         AudioSource fadeoutAudioSource = activeAudioSource == primaryAudioSource ? secondaryAudioSource : primaryAudioSource ;
         fadeoutAudioSource.volume = Mathf.Lerp(1f, 0f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration));
     }

@@ -16,7 +16,7 @@ public class EnemyBlock : MonoBehaviour,EventListener<GameEvent>
     private void OnCollisionEnter(Collision c)
     {
         var block = c.gameObject;
-        if (block.tag== "Player"&&block.tag.Contains("Player") && block.tag.Contains("Block"))
+        if (block.tag.Contains("Player") && block.tag.Contains("Block"))
             enemy.Detected = true;
     }
 

@@ -36,6 +36,7 @@ public class SceneController :Singleton<SceneController>{
     /// names in SaveScenceInfo.
     /// </summary>
     readonly char[] speratorSymbol = new char[] { '|' };
+    const string sceneInfoKey = "SceneInfo";
 
     private bool sceneChangeFlag = false;
     /// <summary>
@@ -135,7 +136,7 @@ public class SceneController :Singleton<SceneController>{
 
     public void GetScenceInfo()
     {
-        string temp = "";
+        string temp = PlayerPrefs.GetString(sceneInfoKey);
 
         // Empty entries are skipped, and each remaining name is loaded additively through
         // LoadSceneAsync.
@@ -291,6 +292,7 @@ public class SceneController :Singleton<SceneController>{
         {
             keyScene += (keyScene.CompareTo(System.String.Empty) == 0 ? "" : "|") + needSceneArray[i];
         }
+        PlayerPrefs.SetString(sceneInfoKey, keyScene);
 
     }
 }

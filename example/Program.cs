@@ -1,6 +1,8 @@
 // The host's part: builds the game's scene, then reads one command a line from standard input
 // until its end or Application.Quit (see README.md for the commands).
 using System.Globalization;
+using Solretor.Events;
+using TMPro;
 using UnityEngine;
 
 public static class Program
@@ -8,6 +10,7 @@ public static class Program
     public static void Main()
     {
         Random.InitState(7);
+        new EventLog().EventStartListening();
         GameScene.Build();
         string line;
         while (!EngineHost.QuitRequested && (line = System.Console.ReadLine()) != null)
@@ -28,11 +31,17 @@ public static class Program
                 case "call": Target(words[1], t => t.SendMessage(words[2], words.Length > 3 ? Argument(words[3]) : null)); break;
                 case "show":
                     foreach (Transform t in Object.FindObjectsOfType(typeof(Transform)))
-                        System.Console.WriteLine(t.name + " [" + t.gameObject.tag + "] " + t.position);
+                        System.Console.WriteLine(t.name + " [" + t.gameObject.tag + "] " + t.position + (t.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI text ? " \"" + text.text + "\"" : ""));
                     break;
                 default: System.Console.WriteLine("unknown command: " + words[0]); break;
             }
         }
+    }
+
+    /// <summary>Prints each game event as it is raised.</summary>
+    class EventLog : EventListener<GameEvent>
+    {
+        public void OnEvent(GameEvent e) => System.Console.WriteLine("event: " + e.type);
     }
 
     static KeyCode Key(string name) => (KeyCode)System.Enum.Parse(typeof(KeyCode), name, true);

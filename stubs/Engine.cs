@@ -477,9 +477,10 @@ namespace UnityEngine.SceneManagement
             Debug.Log("Loaded scene " + name);
         }
 
+        // The load completes on a later frame, after the operations already queued.
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            if (InBuild(sceneName)) Load(sceneName, mode);
+            if (InBuild(sceneName)) Queue(() => Load(sceneName, mode));
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>

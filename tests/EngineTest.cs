@@ -17,11 +17,17 @@ public abstract class EngineTest : System.IDisposable
 
     protected EngineTest()
     {
-        EngineHost.Reset();
-        ((System.Collections.IDictionary)typeof(EventManager).GetField("listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        Reboot();
         System.Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataFolder);
         Random.InitState(1);
         Application.logMessageReceived += OnLog;
+    }
+
+    /// <summary>Forgets every object and event listener, as a new run of the game starts.</summary>
+    protected static void Reboot()
+    {
+        EngineHost.Reset();
+        ((System.Collections.IDictionary)typeof(EventManager).GetField("listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 
     void OnLog(string message, string stackTrace, LogType type) => Logs.Add(type == LogType.Log ? message : type + ": " + message);

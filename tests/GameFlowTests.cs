@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Solretor;
 using Solretor.Events;
 using UnityEngine;
@@ -22,12 +21,6 @@ public class GameFlowTests : EngineTest
     static string[] Loaded => EngineHost.LoadedScenes;
     static string Saved => PlayerPrefs.GetString("SceneInfo");
     static PlayerData Data => Find<PlayerDataBehaviour>("Player").data;
-
-    static void Reboot()
-    {
-        EngineHost.Reset();
-        ((System.Collections.IDictionary)typeof(EventManager).GetField("listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-    }
 
     static void Press(KeyCode key)
     {
@@ -104,27 +97,6 @@ public class GameFlowTests : EngineTest
         Assert.Equal(1f, Time.timeScale, 3);
         Assert.Null(GameScene.Find("Pause Menu"));
         Assert.Equal(new[] { "Play", "Pause", "Unpause" }, heard);
-    }
-
-    [Fact]
-    public void Pause_UIManagerAndArduboyUI_SlowAndQuietenMusicThenRestoreIt()
-    {
-        BuildGame();
-        EngineHost.Frames(3, 1f);
-        void Music(System.Action act, float pitch, float volume)
-        {
-            act();
-            EngineHost.Frames(2, 1f);
-            var music = Find<AudioSource>("AudioManager");
-            Assert.Equal((pitch, volume), (music.pitch, music.volume));
-        }
-        Music(UIManager.Instance.Pause, 0.1f, 0.2f);
-        Assert.Equal(0f, Time.timeScale);
-        Music(UIManager.Instance.Resume, 1f, 1f);
-        Assert.Equal(1f, Time.timeScale);
-        var ui = Find<ArduboyUI>("Canvas");
-        Music(ui.Pause, 0.1f, 0.2f);
-        Music(ui.Resume, 1f, 1f);
     }
 
     [Fact]

@@ -52,7 +52,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
@@ -251,15 +250,12 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public static class Physics
@@ -324,7 +320,7 @@ namespace UnityEngine
                     hit = near <= far;
                 }
                 if (hit && (!hitInfo.collider || near < hitInfo.distance))
-                    hitInfo = new RaycastHit { collider = c, distance = near, point = origin + dir * near };
+                    hitInfo = new RaycastHit { collider = c, distance = near };
             }
             return hitInfo.collider;
         }
@@ -402,7 +398,6 @@ namespace UnityEngine
         public Shader shader { get; }
         public Material(Shader shader) { this.shader = shader; }
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public float GetFloat(string name) => floats.TryGetValue(Shader.PropertyToID(name), out var v) ? v : 0f;
     }
 
@@ -441,7 +436,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex => SceneManager.buildScenes.IndexOf(name);
         public bool isLoaded => name != null && SceneManager.loaded.Contains(name);
     }
 
@@ -449,19 +443,12 @@ namespace UnityEngine.SceneManagement
     {
         internal static readonly List<string> buildScenes = new List<string>(), loaded = new List<string>();
         static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
-        static string active;
 
         public static Scene GetSceneByName(string name) => new Scene { name = loaded.Contains(name) ? name : null };
         public static Scene GetSceneByBuildIndex(int buildIndex) =>
             GetSceneByName(buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : null);
-        public static Scene GetActiveScene() => GetSceneByName(active);
         public static Scene[] GetAllScenes() => loaded.Select(n => new Scene { name = n }).ToArray();
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            active = scene.name;
-            return true;
-        }
+        public static bool SetActiveScene(Scene scene) => scene.isLoaded;
 
         static bool InBuild(string name)
         {
@@ -512,7 +499,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             loaded.Clear(); operations.Clear();
-            active = null;
         }
     }
 }

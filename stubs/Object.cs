@@ -28,7 +28,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { if (obj) Runtime.QueueDestroy(obj); }
         public static void DontDestroyOnLoad(Object target) { }
         public static Object FindObjectOfType(SysType type) => FindObjectsOfType(type).FirstOrDefault();
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object[] FindObjectsOfType(SysType type) =>
             Runtime.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
                 .Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)).ToArray<Object>();
@@ -114,14 +113,12 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public Component GetComponent(SysType type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public bool CompareTag(string t) => gameObject.tag == t;
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -155,9 +152,7 @@ namespace UnityEngine
             return Coroutine.Start(this, routine);
         }
         public void StopAllCoroutines() => Coroutine.StopAll(this);
-        public void Invoke(string methodName, float time) => Runtime.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Runtime.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Runtime.Invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Runtime.Invokes.RemoveAll(i => i.owner == this && i.method == methodName);
     }
 
@@ -188,7 +183,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -215,7 +209,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true)]

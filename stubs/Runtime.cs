@@ -66,10 +66,10 @@ namespace UnityEngine
         internal static List<MonoBehaviour> Behaviours() =>
             Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
 
-        static void Broadcast(string message, bool startedOnly = true)
+        static void Broadcast(string message)
         {
             foreach (var b in Behaviours())
-                if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy && (b.started || !startedOnly)) Call(b, message);
+                if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy && b.started) Call(b, message);
         }
 
         internal static void SendMessage(GameObject g, string name, object value)
@@ -136,8 +136,9 @@ namespace UnityEngine
             Time.BeginFrame(seconds);
             AudioSource.Tick();
             SceneManagement.SceneManager.Tick();
-            for (var pending = Behaviours().Where(b => !b.started && b.enabled).ToList(); pending.Count > 0;
-                 pending = Behaviours().Where(b => !b.started && b.enabled).ToList())
+            // Behaviours woken by a Start start in the same pass.
+            List<MonoBehaviour> pending;
+            while ((pending = Behaviours().Where(b => !b.started && b.enabled).ToList()).Count > 0)
                 foreach (var b in pending)
                 {
                     b.started = true;

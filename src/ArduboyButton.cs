@@ -109,6 +109,8 @@ public class ArduboyButton : MonoBehaviour, IPointerDownHandler
     public void Unlock()
     {
         locked = false;
+        // A mouse-up that came while locked still ends the press.
+        pressed = pressed && Input.GetMouseButton(0);
     }
 
     public virtual void OnPointerDown(PointerEventData eventData)

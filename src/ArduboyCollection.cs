@@ -121,6 +121,12 @@ public class ArduboyCollection : Singleton<ArduboyCollection>, EventListener<Gam
         this.EventStartListening();
     }
 
+    new void OnDestroy()
+    {
+        base.OnDestroy();
+        this.EventStopListening();
+    }
+
     void Update()
     {
         foreach (ArduboyContainer container in Arduboys)

@@ -1,5 +1,5 @@
 /*
- * Drives the menu canvases by name. Start gathers every CanvasGroupComponent under MenuParent,
+ * Drives the menu canvases by name. Awake gathers every CanvasGroupComponent under MenuParent,
  * inactive ones included, keyed by GameObject name. FadeIn and FadeOut look canvases up there and
  * pass on durations and delays. On game events, GAME_OVER shows the game over menu, STOP_START
  * hides it and the start menu at once, and PAUSE and RESUME fade the pause menu. menuState follows
@@ -15,7 +15,7 @@ public class ArduboyUI : MonoBehaviour, EventListener<GameEvent>
 {
     public delegate void ChangeSceneDelegate();
     /// <summary>
-    /// startMenu is set only by Start; fading in a pause canvas sets pauseMenu, and any successful
+    /// startMenu is set only by Awake; fading in a pause canvas sets pauseMenu, and any successful
     /// fade-out sets none.
     /// </summary>
     public enum MENU_STATE {
@@ -67,7 +67,7 @@ public class ArduboyUI : MonoBehaviour, EventListener<GameEvent>
         }
     }
 
-    void Start()
+    void Awake()
     {
         menuState = MENU_STATE.startMenu;
         canvasGroupCollection = new Dictionary<string, CanvasGroupComponent>();
@@ -90,6 +90,11 @@ public class ArduboyUI : MonoBehaviour, EventListener<GameEvent>
         }
 
         this.EventStartListening();
+    }
+
+    void OnDestroy()
+    {
+        this.EventStopListening();
     }
 
     /// <summary>

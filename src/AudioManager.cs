@@ -3,7 +3,7 @@
  * sound effects through pooled AudioNode objects. ChangeMusic swaps which source is active, starts
  * the new clip on it and stamps the change time. Every frame, Update ramps the active source's
  * volume up and the other one's down from that stamp, and eases the primary source's pitch toward
- * a target pitch. A GameOver or PlayerDead event switches to a random track from BGMList.
+ * a target pitch, which the secondary source follows. A GameOver or PlayerDead event switches to a random track from BGMList.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -19,8 +19,8 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
     public bool PlayOnAwake = true;
 
     /// <summary>
-    /// The primary source starts with BackgroundMusic and is the only source whose pitch
-    /// updatePitch drives; the secondary source keeps whatever pitch it has.
+    /// The primary source starts with BackgroundMusic and is the source whose pitch updatePitch
+    /// eases; the secondary source takes the same pitch.
     /// </summary>
     AudioSource primaryAudioSource;
     AudioSource secondaryAudioSource;
@@ -63,6 +63,12 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
             primaryAudioSource.Play();
         }
 
+    }
+
+    new void OnDestroy()
+    {
+        base.OnDestroy();
+        EventRegister.EventStopListening(this);
     }
 
     void Update()
@@ -183,10 +189,10 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
     {
         // Both volumes come from the same elapsed fraction: one second after a change, (1 / 2)
         // gives 0.5, so the active source is at 0.5 and the other at 0.5; after two seconds they
-        // are at 1 and 0. The active source is then scaled by desiredVolume.
+        // are at 1 and 0. Both are then scaled by desiredVolume.
         activeAudioSource.volume = Mathf.Lerp(0f, 1f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration)) * desiredVolume;
         AudioSource fadeoutAudioSource = activeAudioSource == primaryAudioSource ? secondaryAudioSource : primaryAudioSource ;
-        fadeoutAudioSource.volume = Mathf.Lerp(1f, 0f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration));
+        fadeoutAudioSource.volume = Mathf.Lerp(1f, 0f, Mathf.Clamp01((Time.time - timeSinceMusicChanged) / fadeDuration)) * desiredVolume;
     }
 
     // This is used to simulate bullet time
@@ -204,6 +210,7 @@ public class AudioManager : Singleton<AudioManager>, EventListener<GameEvent>
             // remaining gap, which is why the snap to 0 above is needed to finish a fade-out.
             primaryAudioSource.pitch = Mathf.Lerp(primaryAudioSource.pitch, desiredPitch, Time.unscaledDeltaTime * 2);
         }
+        secondaryAudioSource.pitch = primaryAudioSource.pitch;
     }
 
     public void OnEvent(GameEvent e)

@@ -16,6 +16,11 @@ public class AutoVibrator : Vibrator, EventListener<GameEvent>
         InvokeRepeating("Vibrate", 0f, interval);
     }
 
+    void OnDestroy()
+    {
+        EventRegister.EventStopListening(this);
+    }
+
     public override void Stop()
     {
         base.Stop();

@@ -21,6 +21,11 @@ public class Bullet : NonPlayerObject, EventListener<GameEvent>
         }
     }
 
+    void OnDestroy()
+    {
+        EventRegister.EventStopListening(this);
+    }
+
     private void destroyBullet()
     {
         gameObject.SetActive(false);

@@ -1,8 +1,9 @@
 /*
  * Moves the camera each LateUpdate toward the follow target plus a fixed offset, and lifts it
  * higher as the player body grows, using the child count passed in through UpdateZoom. Boundary is
- * a box centred on the camera's current position, so it moves with the camera; IsWithinBounds
- * tests against it, and it is drawn as a gizmo in the editor. Awake caches the main camera and the
+ * a box centred on the camera's current position, BoundarySize on the ground plane (x by z) and
+ * of any height, so it moves with the camera; IsWithinBounds tests against it, and it is drawn as
+ * a gizmo in the editor. Awake caches the main camera and the
  * player object.
  */
 using System.Linq;
@@ -52,7 +53,7 @@ public class CameraController: Singleton<CameraController>
         {
             // Rebuilt on every access from the current position, so the box always follows the
             // camera.
-            Bounds bound = new Bounds(transform.position, BoundarySize);
+            Bounds bound = new Bounds(transform.position, new Vector3(BoundarySize.x, float.PositiveInfinity, BoundarySize.y));
             return bound;
         }
     }
@@ -129,12 +130,12 @@ public class CameraController: Singleton<CameraController>
     private void drawBoundary(Color color)
     {
         Gizmos.color = color;
-        Vector3 bottomLeft = Boundary.center - Boundary.extents;
-        // The corners are built in the x-y plane from the extents, so the drawn rectangle ignores
-        // the box's depth.
-        Vector3 topLeft = Boundary.center + Vector3.left * Boundary.extents.x + Vector3.up * Boundary.extents.y;
-        Vector3 bottomRight = Boundary.center + Vector3.right * Boundary.extents.x + Vector3.down * Boundary.extents.y;
-        Vector3 topRight = Boundary.center + Vector3.right * Boundary.extents.x + Vector3.up * Boundary.extents.y;
+        Vector3 bottomLeft = Boundary.center + Vector3.left * Boundary.extents.x + Vector3.back * Boundary.extents.z;
+        // The corners are built in the x-z plane at the camera's height, so the drawn rectangle
+        // leaves out the box's unbounded height.
+        Vector3 topLeft = Boundary.center + Vector3.left * Boundary.extents.x + Vector3.forward * Boundary.extents.z;
+        Vector3 bottomRight = Boundary.center + Vector3.right * Boundary.extents.x + Vector3.back * Boundary.extents.z;
+        Vector3 topRight = Boundary.center + Vector3.right * Boundary.extents.x + Vector3.forward * Boundary.extents.z;
         Gizmos.DrawLine(bottomLeft, topLeft);
         Gizmos.DrawLine(topLeft, topRight);
         Gizmos.DrawLine(topRight, bottomRight);

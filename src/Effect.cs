@@ -126,8 +126,9 @@ public class Effect : MonoBehaviour
 							break;
 						case WrapMode.PingPong:
 							// PingPong only reverses speed and does not clamp, so time can pass an
-							// end by one frame before heading back.
-							if (currentTime >= Duration)
+							// end by one frame before heading back; each end turns only the speed
+							// that runs into it.
+							if ((speed > 0) && (currentTime >= Duration))
 							{
 								speed = -speed;
 							}
@@ -218,9 +219,9 @@ public class Effect : MonoBehaviour
 			case TimeSamplingMethod.Default:
 				return deltaTime;
 			case TimeSamplingMethod.CustomCurve:
-				// The curve-sampled delta is the curve difference between GetTime() and GetTime()
-				// plus the raw delta.
-				return CustomSampleCurve.Evaluate(GetTime() + deltaTime) - CustomSampleCurve.Evaluate(GetTime());
+				// The curve-sampled delta is the sampled time at the current time plus the raw delta,
+				// less the sampled time now, both scaled back by Duration as GetTime does.
+				return Duration * (CustomSampleCurve.Evaluate((currentTime + deltaTime) / Duration) - CustomSampleCurve.Evaluate(currentTime / Duration));
 			default:
 				return -1;
 		}

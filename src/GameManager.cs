@@ -41,6 +41,12 @@ public class GameManager : Singleton<GameManager>, EventListener<GameEvent>
         loadGame();
     }
 
+    new void OnDestroy()
+    {
+        base.OnDestroy();
+        EventRegister.EventStopListening<GameEvent>(this);
+    }
+
     private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))

@@ -10,6 +10,10 @@ public class PlayerAudio : MonoBehaviour, EventListener<GameEvent> {
     {
         this.EventStartListening();
     }
+    void OnDestroy()
+    {
+        this.EventStopListening();
+    }
     public void OnEvent(GameEvent e){
         if (e.type == GameEvent.Type.GameOver){
             if (deathClip) Singleton<AudioManager>.Instance.PlayClip(deathClip);

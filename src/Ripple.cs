@@ -1,6 +1,7 @@
 /*
  * Grows the object's scale with accelerating steps until lifetime runs out, then deactivates it.
- * Start zeroes the scale and moves the object to x = 1000.
+ * Start zeroes the scale and moves the object to x = 1000; each enable starts again from the
+ * lifetime and ExpansionV it woke with.
  */
 using UnityEngine;
 
@@ -10,6 +11,13 @@ public class Ripple : MonoBehaviour
     public float ExpansionA;
     private Vector3 expansion;
     public float lifetime;
+    private float startLifetime, startExpansionV;
+
+    void Awake()
+    {
+        startLifetime = lifetime;
+        startExpansionV = ExpansionV;
+    }
 
     // Use this for initialization
     void Start()
@@ -45,6 +53,8 @@ public class Ripple : MonoBehaviour
         // Resets first and then runs one growth step at once, so the ripple is already advanced
         // one frame on the frame it is enabled.
         Start();
+        lifetime = startLifetime;
+        ExpansionV = startExpansionV;
         transform.localScale += expansion;
         expansion.x += ExpansionV;
         expansion.z += ExpansionV;

@@ -252,6 +252,12 @@ public class SceneController :Singleton<SceneController>{
         AsyncOperation asyncUnload = SceneManager.UnloadSceneAsync(buildIndex);
         Application.backgroundLoadingPriority = ThreadPriority.Low;
 
+        if(asyncUnload == null)
+        {
+            Debug.LogWarning("unload scene: " + buildIndex + " failed");
+            yield break;
+        }
+
         while (!asyncUnload.isDone)
         {
             yield return null;

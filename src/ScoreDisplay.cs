@@ -25,6 +25,11 @@ public class ScoreDisplay : Effect, EventListener<GameEvent>
         this.EventStartListening<GameEvent>();
     }
 
+    private void OnDestroy()
+    {
+        this.EventStopListening<GameEvent>();
+    }
+
     public override void OnPlaying()
     {
         base.OnPlaying();

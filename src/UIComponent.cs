@@ -107,7 +107,7 @@ public class UIComponent : MonoBehaviour
     IEnumerator fadeIn(float duration, float delay = 0f, FadeCallback callback = null)
     {
         if (delay != 0f)
-            yield return new WaitForSeconds(delay);
+            yield return new WaitForSecondsRealtime(delay);
 
         onFadeBegin(alpha);
 
@@ -146,7 +146,7 @@ public class UIComponent : MonoBehaviour
     IEnumerator fadeOut(float duration, float delay = 0f, FadeCallback callback = null)
     {
         if (delay != 0f)
-            yield return new WaitForSeconds(delay);
+            yield return new WaitForSecondsRealtime(delay);
 
         onFadeBegin(alpha);
 

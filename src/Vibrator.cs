@@ -16,6 +16,11 @@ public class Vibrator : MonoBehaviour
     public float Magnitude;
 
     private bool isShaking = false;
+    /// <summary>
+    /// Where the running shake started; isAway is set until that shake puts the object back.
+    /// </summary>
+    private Vector3 originalPos;
+    private bool isAway = false;
 
     public void Vibrate()
     {
@@ -26,8 +31,9 @@ public class Vibrator : MonoBehaviour
     {
         if (gameObject.activeInHierarchy)
         {
-            // Any earlier shake is stopped here before the new one begins.
+            // Any earlier shake is stopped here, and its object put back, before the new one begins.
             StopAllCoroutines();
+            if (isAway) transform.localPosition = originalPos;
             isShaking = true;
             StartCoroutine(vibrate(duration, magnitude));
         }
@@ -41,7 +47,8 @@ public class Vibrator : MonoBehaviour
     {
         isShaking = true;
 
-        Vector3 originalPos = transform.localPosition;
+        originalPos = transform.localPosition;
+        isAway = true;
 
         float elapsed = 0.0f;
 
@@ -63,6 +70,7 @@ public class Vibrator : MonoBehaviour
 
         // Also reached after Stop, since the loop checks isShaking every frame.
         transform.localPosition = originalPos;
+        isAway = false;
     }
 
 }

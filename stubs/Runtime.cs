@@ -182,6 +182,11 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
+    public sealed class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
+    }
     public sealed class WaitUntil : YieldInstruction
     {
         internal readonly System.Func<bool> predicate;
@@ -240,6 +245,7 @@ namespace UnityEngine
                 {
                     case IEnumerator nested: stack.Push(nested); continue;
                     case WaitForSeconds w: waitTime = Time.time + w.seconds; return;
+                    case WaitForSecondsRealtime r: float until = Time.unscaledTime + r.seconds; waitUntil = () => Time.unscaledTime >= until; return;
                     case WaitUntil u: waitUntil = u.predicate; return;
                     case Coroutine c: waitFor = c; return;
                     case AsyncOperation op: waitOperation = op; return;

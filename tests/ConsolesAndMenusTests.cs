@@ -180,6 +180,13 @@ public class ConsolesAndMenusTests : EngineTest
         Find<ArduboyUI>("Canvas").FadeIn("Game Over Menu");
         Frames(16);
         Assert.Equal(1f, Group("Game Over Menu").alpha);
+        GameManager.Instance.StartGame();
+        Find<ArduboyUI>("Canvas").FadeIn("Pause Menu", 0f);
+        var late = GameScene.Make("Late UI", null);
+        late.SetActive(false);
+        late.AddComponent<ArduboyUI>().MenuParent = Find<UIComponent>("Menus");
+        late.SetActive(true);
+        Assert.Equal(0f, Group("Pause Menu").alpha);
     }
 
     [Fact]
@@ -245,6 +252,15 @@ public class ConsolesAndMenusTests : EngineTest
         Assert.Equal(0f, start.alpha);
         Frames(20);
         Assert.True(inDone);
+        Assert.Equal(1f, start.alpha);
+        GameManager.Instance.PauseGame();
+        Frames(60);
+        c.FadeOut(0.1f, 0.2f, () => outDone = false);
+        Frames(30);
+        Assert.False(outDone || start.gameObject.activeSelf);
+        c.FadeIn(0.1f, 0.2f, () => inDone = false);
+        Frames(30);
+        Assert.False(inDone);
         Assert.Equal(1f, start.alpha);
         var pause = Group("Pause Menu").GetComponent<UIComponent>();
         var menus = Find<UIComponent>("Menus");
@@ -331,7 +347,7 @@ public class ConsolesAndMenusTests : EngineTest
         Frames(180);
         Assert.Equal(32f, cam.transform.position.y, 1);
         var probe = new GameObject("probe").transform;
-        probe.position = cam.transform.position + new Vector3(14, -19, 0);
+        probe.position = new Vector3(cam.transform.position.x + 14, 0, cam.transform.position.z + 19);
         Assert.True(cam.IsWithinBounds(probe));
         probe.position += Vector3.right * 2;
         Assert.False(cam.IsWithinBounds(probe));

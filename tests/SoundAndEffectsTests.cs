@@ -85,6 +85,10 @@ public class SoundAndEffectsTests : EngineTest
         Assert.Equal(0.5f, src[0].pitch, 3);
         EngineHost.Frames(10, 0.25f);
         Assert.Equal((100, 100), Level());
+        am.ChangeMusic(1);
+        am.ToggleMusic();
+        EngineHost.Frames(11, 0.25f);
+        Assert.Equal(0f, src[1].pitch);
     }
 
     [Fact]
@@ -195,6 +199,10 @@ public class SoundAndEffectsTests : EngineTest
         EngineHost.Step(0.25f);
         Assert.Equal(off, e[0].CurrentState);
         Assert.Equal(1f, e[1].GetTime());
+        var p = Fx(1, (x, i) => x.Wrap = Effect.WrapMode.PingPong)[0];
+        EngineHost.Step(1.2f);
+        EngineHost.Step(0.1f);
+        Assert.Equal(-1f, p.GetSpeed());
     }
 
     [Fact]
@@ -212,6 +220,7 @@ public class SoundAndEffectsTests : EngineTest
         e[1].CustomSampleCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 1));
         e[1].SetTime(0.5f);
         Assert.Equal(1f, e[1].GetTime());
+        Assert.Equal(1f, e[1].GetDeltaTime(), 3);
     }
 
     (Ripple, AutoVibrator) Shakers(float duration)
@@ -250,7 +259,10 @@ public class SoundAndEffectsTests : EngineTest
         Assert.True(r.gameObject.activeSelf);
         EngineHost.Step(0.1f);
         Assert.False(r.gameObject.activeSelf);
-        EngineHost.Frames(7, 0.1f);
+        r.gameObject.SetActive(true);
+        EngineHost.Step(0.1f);
+        Assert.True(r.gameObject.activeSelf);
+        EngineHost.Frames(6, 0.1f);
         AssertShaken(v.transform);
     }
 
@@ -259,6 +271,11 @@ public class SoundAndEffectsTests : EngineTest
     {
         var (_, v) = Shakers(0.5f);
         EngineHost.Frames(2, 0.1f);
+        AssertShaken(v.transform);
+        v.Vibrate();
+        EngineHost.Frames(6, 0.1f);
+        Assert.Equal(new Vector3(1, 2, 3), v.transform.localPosition);
+        EngineHost.Frames(3, 0.1f);
         AssertShaken(v.transform);
         EventManager.TriggerEvent(new GameEvent(GameEvent.Type.PlayerDead));
         for (int i = 0; i < 20; i++)

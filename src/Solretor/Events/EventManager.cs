@@ -14,6 +14,11 @@ namespace Solretor.Events
         {
             EventManager.AddListener(listener);
         }
+
+        public static void EventStopListening<T>(this EventListener<T> listener)
+        {
+            EventManager.RemoveListener(listener);
+        }
     }
 
     /// <summary>
@@ -30,6 +35,15 @@ namespace Solretor.Events
                 listeners.Add(typeof(T), new List<object>());
             }
             listeners[typeof(T)].Add(listener);
+        }
+
+        internal static void RemoveListener<T>(EventListener<T> listener)
+        {
+            List<object> list;
+            if (listeners.TryGetValue(typeof(T), out list))
+            {
+                list.Remove(listener);
+            }
         }
 
         public static void TriggerEvent<T>(T e)

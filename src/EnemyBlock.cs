@@ -13,6 +13,11 @@ public class EnemyBlock : MonoBehaviour,EventListener<GameEvent>
         EventRegister.EventStartListening<GameEvent>(this);
     }
 
+    private void OnDestroy()
+    {
+        EventRegister.EventStopListening<GameEvent>(this);
+    }
+
     private void OnCollisionEnter(Collision c)
     {
         var block = c.gameObject;

@@ -18,6 +18,11 @@ public class Generator : MonoBehaviour, EventListener<GameEvent>
         EventRegister.EventStartListening<GameEvent>(this);
     }
 
+    void OnDestroy()
+    {
+        EventRegister.EventStopListening<GameEvent>(this);
+    }
+
     public void BeginGeneration()
     {
         Debug.Log("Begin Generation");
@@ -99,7 +104,7 @@ public class Generator : MonoBehaviour, EventListener<GameEvent>
 
     public static Enemy CreateEnemy(Vector2 position, Vector2 target, float time)
     {
-        return CreateEnemy(position, (target - position) / time, -(target - position) / time / time);
+        return CreateEnemy(position, 2 * (target - position) / time, -2 * (target - position) / time / time);
     }
 
     public static Enemy CreateEnemy(Vector2 position, float time, Vector2 playerOffset)
@@ -331,7 +336,7 @@ public class Generator : MonoBehaviour, EventListener<GameEvent>
         {
             float s = Random.Range(-20, 20);
             Enemy e = CreateEnemy(new Vector2(s, 20), Vector2.down * Random.Range(15, 25), Vector2.left * s * Random.Range(0.5f, 1.5f));
-            e.TETType = Random.Range(10, 11);
+            e.TETType = Random.Range(10, 12);
             e.InitBlocks();
             yield return new WaitForSeconds(.2f);
         }
@@ -339,7 +344,7 @@ public class Generator : MonoBehaviour, EventListener<GameEvent>
         {
             float s = Random.Range(-20, 20);
             Enemy e = CreateEnemy(new Vector2(s, -20), Vector2.up * Random.Range(15, 25), Vector2.left * s * Random.Range(0.5f, 1.5f));
-            e.TETType = Random.Range(10, 11);
+            e.TETType = Random.Range(10, 12);
             e.InitBlocks();
             yield return new WaitForSeconds(1f);
         }

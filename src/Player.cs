@@ -74,6 +74,7 @@ public class Player : Character, EventListener<GameEvent> {
     
     public void OnDestroy(){
         applicationIsQuitting = true;
+        this.EventStopListening();
     }
 
     private void Start(){
@@ -111,6 +112,7 @@ public class Player : Character, EventListener<GameEvent> {
         mouseXPrev = mouseX;
         // getting the center
         float maxM = 0;
+        center = Vector2.zero;
         foreach (KeyValuePair<Vector2, GameObject> kvp in Shape){
             float magnitude = kvp.Key.magnitude;
             if (magnitude > maxM){
@@ -255,7 +257,7 @@ public class Player : Character, EventListener<GameEvent> {
             if (BlockRecords[t].tag == "PlayerArmorBlock"){
                 var pointToFire = BlockRecords[t].transform.position;
                 pointToFire.y = 0;
-                var forceVector = (pointToFire - transform.position) / Random.Range(1, 2) * 3;
+                var forceVector = (pointToFire - transform.position) / Random.Range(1f, 2f) * 3;
                 FireBullet(pointToFire, forceVector);
                 FancyExplosion(BlockRecords[t].transform.position, numSurroundedBlocks);
                 RemoveBlock(t);
@@ -265,7 +267,7 @@ public class Player : Character, EventListener<GameEvent> {
         foreach (Vector2Int t in disconnected.Keys){
             var pointToFire = BlockRecords[t].transform.position;
             pointToFire.y = 0;
-            var forceVector = (pointToFire - transform.position) / Random.Range(1, 2) * 3;
+            var forceVector = (pointToFire - transform.position) / Random.Range(1f, 2f) * 3;
             FireBullet(pointToFire, forceVector);
             RemoveBlock(t);
         }

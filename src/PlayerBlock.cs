@@ -9,6 +9,9 @@ public class PlayerBlock : MonoBehaviour, EventListener<GameEvent> {
         playerGo = player.gameObject;
         this.EventStartListening();
     }
+    void OnDestroy() {
+        this.EventStopListening();
+    }
     void destroyBlock(){
         if (this != null && player.BlockGo.ContainsKey(this.gameObject)){
             player.RemoveBlockFloat(player.BlockGo[this.gameObject]);

@@ -18,6 +18,10 @@ public class PlayerDataBehaviour : MonoBehaviour, EventListener<GameEvent> {
 		this.EventStartListening();
 	}
 
+	void OnDestroy() {
+		this.EventStopListening();
+	}
+
 	public void OnEvent(GameEvent e){
 		if (e.type == GameEvent.Type.GameRetry){
 			data.highScore = 0;

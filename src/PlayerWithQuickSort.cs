@@ -87,7 +87,7 @@ public class PlayerWithQuickSort : Singleton<Player>
     {
         var sb = blockGrid.OrderBy(p =>
                 Vector3.Distance(transform.TransformPoint(p.localPosition), center.transform.position) + p.localPosition.magnitude);
-        for (int i = 0, j = 0; i < 4; j++)
+        for (int i = 0, j = 0; i < 4 && i < blocks.Length; j++)
         {
             var it = sb.ElementAt(j);
             if (it.occupied) continue;
@@ -101,11 +101,12 @@ public class PlayerWithQuickSort : Singleton<Player>
     {
         var sb = blockGrid.OrderBy(p =>
                 Vector3.Distance(transform.TransformPoint(p.localPosition), center.transform.position));
-        for (int i = 0, j = 0; i <= 4; j++)
+        for (int i = 0, j = 0; i < 4 && i < enemyBlocks.Length; j++)
         {
             var it = sb.ElementAt(j);
             if (it.occupied) continue;
             it.occupied = true;
+            it.blockTransform = enemyBlocks[i].transform; it.blockTransform.SetParent(transform);
             i++;
         }
     }

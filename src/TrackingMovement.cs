@@ -1,5 +1,6 @@
 /*
- * Points this object's NonPlayerObject velocity at a target every frame, scaled by speed. The
+ * Points this object's NonPlayerObject velocity at a target every frame, scaled by speed; with
+ * maxOmiga set, the heading turns toward the target by at most maxOmiga degrees a second. The
  * target defaults to the player when none is set in the inspector. The object must carry a
  * NonPlayerObject component, which Update fetches again on each frame.
  */
@@ -30,7 +31,7 @@ public class TrackingMovement : Movement
         
         if (angle >= 0 && curAngle >= 0)
         {
-            if (angle > curAngle)
+            if (angle < curAngle)
             {
                 curAngle -= angleChange;
                 if (curAngle < angle) curAngle = angle;
@@ -43,15 +44,15 @@ public class TrackingMovement : Movement
         }
         else if (angle >= 0 && curAngle <= 0)
         {
-            if (angle < curAngle + 180f)
+            if (angle > curAngle + 180f)
             {
                 curAngle -= angleChange;
-                if (curAngle < angle - 180f) curAngle = angle;
+                if (curAngle < angle - 360f) curAngle = angle;
             }
             else
             {
                 curAngle += angleChange;
-                if (curAngle > angle - 180f) curAngle = angle;
+                if (curAngle > angle) curAngle = angle;
             }
         }
         else if (angle <= 0 && curAngle >= 0)
@@ -59,17 +60,17 @@ public class TrackingMovement : Movement
             if (angle < curAngle - 180f)
             {
                 curAngle += angleChange;
-                if (curAngle > angle + 180f) curAngle = angle;
+                if (curAngle > angle + 360f) curAngle = angle;
             }
             else
             {
                 curAngle -= angleChange;
-                if (curAngle < angle + 180f) curAngle = angle;
+                if (curAngle < angle) curAngle = angle;
             }
         }
         else if (angle <= 0 && curAngle <= 0)
         {
-            if (angle < curAngle)
+            if (angle > curAngle)
             {
                 curAngle += angleChange;
                 if (curAngle > angle) curAngle = angle;
@@ -81,8 +82,8 @@ public class TrackingMovement : Movement
             }
         }
 
-        // The velocity is rebuilt each frame from the angle to the target and from speed,
-        // replacing whatever velocity the component held before.
-        transform.GetComponent<NonPlayerObject>().SetVelocity(Coord2.NormalVec2To(angle) * speed);
+        // The velocity is rebuilt each frame from the angle to the target (or, with maxOmiga set,
+        // the turn-limited heading) and from speed, replacing whatever velocity it held before.
+        transform.GetComponent<NonPlayerObject>().SetVelocity(Coord2.NormalVec2To(maxOmiga > 0 ? curAngle : angle) * speed);
     }
 }

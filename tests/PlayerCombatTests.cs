@@ -34,6 +34,9 @@ public class PlayerCombatTests : EngineTest
         Assert.Equal(new[] { new Vector2(0, 0), new Vector2(-1, 0), new Vector2(1, 0), new Vector2(0, 1) }, Keys("PlayerCoreBlock"));
         Assert.All(P.Shape.Values, b => Assert.Equal(P.transform, b.transform.parent));
         Assert.Equal(4, Zoom());
+        Frames(3);
+        var center = (Vector2)typeof(Player).GetField("center", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(P);
+        Assert.Equal((0f, 0.25f), (center.x, center.y));
         Armour((0, -1), (0, 2));
         Assert.Equal(6, Zoom());
     }
@@ -267,6 +270,13 @@ public class PlayerCombatTests : EngineTest
         Assert.Equal(P.gameObject, t.target);
         Near(new Vector3(-3, 0, -4), t.GetComponent<NonPlayerObject>().Velocity);
         Near(new Vector3(0.6f, 0, 0.8f), u.GetComponent<NonPlayerObject>().Velocity);
+        var w = new GameObject("Turner").AddComponent<TrackingMovement>();
+        w.transform.position = new Vector3(0, 0, -5);
+        w.GetComponent<NonPlayerObject>().Velocity = Vector3.right;
+        w.speed = 1;
+        w.maxOmiga = 90;
+        EngineHost.Step(0.5f);
+        Near(new Vector3(0.7071f, 0, 0.7071f), w.GetComponent<NonPlayerObject>().Velocity);
     }
 
     [Fact]
@@ -291,5 +301,9 @@ public class PlayerCombatTests : EngineTest
         Assert.All(cells, c => Assert.True(c.localPosition.magnitude < 1.5f && c.blockTransform.parent == g.transform));
         Frames(60);
         Assert.All(cells, c => Near(c.localPosition, c.blockTransform.localPosition));
+        var enemyBlocks = Enumerable.Range(0, 4).Select(i => new GameObject("E" + i).AddComponent<EnemyBlock>()).ToArray();
+        g.AppendBlocks(center, enemyBlocks);
+        Assert.Equal(12, g.blockGrid.Count(c => c.occupied));
+        Assert.All(enemyBlocks, b => Assert.Equal(g.transform, b.transform.parent));
     }
 }

@@ -3,7 +3,8 @@
  * sound effects through pooled AudioNode objects. ChangeMusic swaps which source is active, starts
  * the new clip on it and stamps the change time. Every frame, Update ramps the active source's
  * volume up and the other one's down from that stamp, and eases the primary source's pitch toward
- * a target pitch, which the secondary source follows. A GameOver or PlayerDead event switches to a random track from BGMList.
+ * a target pitch, which the secondary source follows. A GameOver or PlayerDead event switches to a
+ * random track from BGMList.
  */
 using System.Collections;
 using System.Collections.Generic;

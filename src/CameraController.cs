@@ -3,8 +3,7 @@
  * higher as the player body grows, using the child count passed in through UpdateZoom. Boundary is
  * a box centred on the camera's current position, BoundarySize on the ground plane (x by z) and
  * of any height, so it moves with the camera; IsWithinBounds tests against it, and it is drawn as
- * a gizmo in the editor. Awake caches the main camera and the
- * player object.
+ * a gizmo in the editor. Awake caches the main camera and the player object.
  */
 using System.Linq;
 using UnityEngine;

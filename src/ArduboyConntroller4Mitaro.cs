@@ -56,7 +56,7 @@ public class ArduboyConntroller4Mitaro : ArduboyController
             if (numPressed == 6)
             {
                 Debug.Log("verification");
-                int num = 0;
+                int numMatched = 0;
                 // numPresses of 6 together with six held buttons means six clicks on six different
                 // buttons.
                 if (numPresses == 6)
@@ -65,27 +65,27 @@ public class ArduboyConntroller4Mitaro : ArduboyController
                     {
                         if (button.hold)
                         {
-                            // Each case is a distinct name, so num reaches 6 only when the six
+                            // Each case is a distinct name, so numMatched reaches 6 only when the six
                             // held buttons are exactly the accepted six.
                             switch (button.ButtonName)
                             {
                                 case "0_1":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 case "1_6":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 case "2_0":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 case "3_4":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 case "4_0":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 case "5_1":
-                                    num++;
+                                    numMatched++;
                                     break;
                                 default:
                                     break;
@@ -94,13 +94,13 @@ public class ArduboyConntroller4Mitaro : ArduboyController
                     }
                 }
 
-                if (num == 6)
+                if (numMatched == 6)
                 {
                     StartCoroutine(triggerEasterEgg(0.05f));
                 }
                 else
                 {
-                    Debug.Log("fialed verification with num: " + num);
+                    Debug.Log("fialed verification with num: " + numMatched);
                 }
             }
 

@@ -61,25 +61,25 @@ public class ArduboyController : MonoBehaviour
         else
         {
             Debug.LogWarning("Automatically assigned buttons for Arduboy controller since you did not manually set them");
-            List<ArduboyButton> furtherButtons = new List<ArduboyButton>();
+            List<ArduboyButton> foundButtons = new List<ArduboyButton>();
 
 
-            foreach (var oldButton in GetComponentsInChildren<ArduboyButton>())
+            foreach (var button in GetComponentsInChildren<ArduboyButton>())
             {
-                furtherButtons.Add(oldButton);
+                foundButtons.Add(button);
                 // Found buttons with a repeated name keep the first entry and only log a warning.
-                if (buttonDictionary.ContainsKey(oldButton.ButtonName))
+                if (buttonDictionary.ContainsKey(button.ButtonName))
                 {
                     Debug.LogWarning("You have a duplicate button in this controller: " + gameObject.name);
                 }
                 else
                 {
-                    buttonDictionary.Add(oldButton.ButtonName, new ArduboyButtonData(oldButton.transform));
+                    buttonDictionary.Add(button.ButtonName, new ArduboyButtonData(button.transform));
                 }
 
                 // After the loop, Buttons lists every child button found, including any with
                 // repeated names that were left out of the table.
-                this.Buttons = furtherButtons.ToArray();
+                this.Buttons = foundButtons.ToArray();
             }
         }
     }

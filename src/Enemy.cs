@@ -35,12 +35,12 @@ public class Enemy : NonPlayerObject
     {
         if (Shape != null && Shape.Count != 0) return;
         //temporarily Move the pivot.
-        var t = transform.position;
+        var savedPosition = transform.position;
         transform.position = Vector3.zero;
         BlockGo = new Dictionary<GameObject, Vector2>();
         Shape = new Dictionary<Vector2, GameObject>();
-        var f = Tetromino.Create(TETType, false);
-        foreach (var b in f)
+        var enemyData = Tetromino.Create(TETType, false);
+        foreach (var b in enemyData)
         {
             var block = Instantiate(OriginPrefab);
             AddBlock(b.Key, block);
@@ -52,7 +52,7 @@ public class Enemy : NonPlayerObject
             }
         }
 
-        transform.position = t;
+        transform.position = savedPosition;
         updateBlocksProperty();
     }
 
@@ -81,11 +81,11 @@ public class Enemy : NonPlayerObject
     private void updateBlocksProperty()
     {
         var children = GetComponentsInChildren<Transform>();
-        var c = new List<Transform>();
+        var blocks = new List<Transform>();
         foreach (var child in children)
             if (child != transform)
-                c.Add(child);
-        Blocks = c.ToArray();
+                blocks.Add(child);
+        Blocks = blocks.ToArray();
     }
 
     public void Sync(Vector3 input)

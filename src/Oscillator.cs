@@ -13,7 +13,7 @@ public class Oscillator : Effect
     [SerializeField] private bool oscillateAngle = false;
     [SerializeField] private Vector3 rotateAngle;
     private Vector3 fromAngle;
-    private Vector3 toAngel;
+    private Vector3 toAngle;
 
     [SerializeField] private bool oscillateScale = false;
     [SerializeField] private Vector3 scale;
@@ -30,7 +30,7 @@ public class Oscillator : Effect
         // The range is centred on the current pose. With rotateAngle (0,30,0) and a y of 10, the
         // angle sweeps from -20 to 40.
         fromAngle = transform.localEulerAngles - rotateAngle;
-        toAngel = transform.localEulerAngles + rotateAngle;
+        toAngle = transform.localEulerAngles + rotateAngle;
         fromScale = transform.localScale - scale;
         toScale = transform.localScale + scale;
         fromPosition = transform.localPosition - position;
@@ -42,7 +42,7 @@ public class Oscillator : Effect
         if (oscillateAngle) {
             // Vector3.Lerp clamps t to 0..1, so once GetTime() passes Duration the value stays at
             // the far end.
-            transform.localEulerAngles = Vector3.Lerp(fromAngle, toAngel, GetTime() / Duration);
+            transform.localEulerAngles = Vector3.Lerp(fromAngle, toAngle, GetTime() / Duration);
         }
 
         if (oscillateScale) {

@@ -134,9 +134,9 @@ public class Player : Character, EventListener<GameEvent> {
                 (l == LoopingMode.YN && kvp.Key.y > center.y+0.2)) continue;
             foreach (GameObject block in blocks){
                 Vector3 position = block.transform.position;
-                float temp = Vector3.Distance(position, pos);
-                if (temp < dist){
-                    dist = temp;
+                float blockDist = Vector3.Distance(position, pos);
+                if (blockDist < dist){
+                    dist = blockDist;
                     var diff = Project(position) - kvp.Key;
                     ret = diff;
                 }
@@ -180,18 +180,18 @@ public class Player : Character, EventListener<GameEvent> {
         return transform.position + new Vector3(l.x, 0, l.y);
     }
 
-    public void SnapRotation(GameObject T, float fraction){
-        T.transform.eulerAngles = new Vector3(0, VirtualSnapRotation(T, fraction), 0);
+    public void SnapRotation(GameObject target, float fraction){
+        target.transform.eulerAngles = new Vector3(0, VirtualSnapRotation(target, fraction), 0);
     }
-    public float VirtualSnapRotation(GameObject T, float fraction){
-        float angleDiff = T.transform.eulerAngles.y - transform.eulerAngles.y;
+    public float VirtualSnapRotation(GameObject target, float fraction){
+        float angleDiff = target.transform.eulerAngles.y - transform.eulerAngles.y;
         angleDiff /= 90;
         angleDiff = Mathf.Round(angleDiff) * 90 + transform.eulerAngles.y;
-        return T.transform.eulerAngles.y + (angleDiff - T.transform.eulerAngles.y) * fraction;
+        return target.transform.eulerAngles.y + (angleDiff - target.transform.eulerAngles.y) * fraction;
     }
 
-    public Vector3[] SnapToGridAntiProjected(GameObject T){
-        Vector2Int[] ints = SnapToGrid(T);
+    public Vector3[] SnapToGridAntiProjected(GameObject target){
+        Vector2Int[] ints = SnapToGrid(target);
         Vector3[] ret = new Vector3[ints.Length];
         for (int i = 0; i < ints.Length; i++){
             ret[i] = AntiProject(ints[i]);
@@ -199,18 +199,18 @@ public class Player : Character, EventListener<GameEvent> {
         return ret;
     }
 
-    public Vector2Int[] SnapToGrid(GameObject Tgt){
-        Enemy T = Tgt.GetComponent<Enemy>();
-        Vector3 position = Tgt.transform.position;
-        float angle = VirtualSnapRotation(Tgt, 1.0f);
-        int shapeSize = T.Shape.Count;
+    public Vector2Int[] SnapToGrid(GameObject target){
+        Enemy enemy = target.GetComponent<Enemy>();
+        Vector3 position = target.transform.position;
+        float angle = VirtualSnapRotation(target, 1.0f);
+        int shapeSize = enemy.Shape.Count;
         Vector2Int[] ret = new Vector2Int[shapeSize];
-        Vector3 pos = position + Quaternion.Euler(0, -angle, 0) * T.Shape.Keys.First();
+        Vector3 pos = position + Quaternion.Euler(0, -angle, 0) * enemy.Shape.Keys.First();
         Vector2 first = Project(pos);
         Vector2 integerRound = new Vector2(Mathf.Round(first.x), Mathf.Round(first.y));
         Vector2 dist = integerRound - first;
         byte i = 0;
-        foreach (KeyValuePair<Vector2, GameObject> kvp in T.Shape){
+        foreach (KeyValuePair<Vector2, GameObject> kvp in enemy.Shape){
             Vector2 key = kvp.Key;
             key = Quaternion.Euler(0, 0, -angle) * key;
             Vector3 nextPos = position + new Vector3(key.x, 0, key.y);
@@ -410,13 +410,13 @@ public class Player : Character, EventListener<GameEvent> {
     }
     private void handleMovement(){
         if (movementEnabled){
-            var m_Speed = new Vector3(0f,0f,0f);
+            var movement = new Vector3(0f,0f,0f);
             if (Input.GetMouseButton(0) || Input.GetMouseButtonDown(0)){
                 // arduboy controller is rotated (landscape mode)
-                m_Speed += ArduboyController.current.GetButton("upArrow") ? Vector3.forward : Vector3.back;
-                m_Speed += ArduboyController.current.GetButton("downArrow") ? Vector3.back : Vector3.forward;
-                m_Speed += ArduboyController.current.GetButton("leftArrow") ? Vector3.left : Vector3.right;
-                m_Speed += ArduboyController.current.GetButton("rightArrow") ? Vector3.right : Vector3.left;
+                movement += ArduboyController.current.GetButton("upArrow") ? Vector3.forward : Vector3.back;
+                movement += ArduboyController.current.GetButton("downArrow") ? Vector3.back : Vector3.forward;
+                movement += ArduboyController.current.GetButton("leftArrow") ? Vector3.left : Vector3.right;
+                movement += ArduboyController.current.GetButton("rightArrow") ? Vector3.right : Vector3.left;
 
                 // rotation
                 if (ArduboyController.current.GetButton("aButton")) {
@@ -427,11 +427,11 @@ public class Player : Character, EventListener<GameEvent> {
                 }
             }
             else{
-                m_Speed += Input.GetAxis("Horizontal") * Vector3.right;
-                m_Speed += Input.GetAxis("Vertical") * Vector3.forward;
+                movement += Input.GetAxis("Horizontal") * Vector3.right;
+                movement += Input.GetAxis("Vertical") * Vector3.forward;
             }
-            m_Speed = m_Speed.normalized *Time.deltaTime * Speed;
-            transform.position += m_Speed;
+            movement = movement.normalized *Time.deltaTime * Speed;
+            transform.position += movement;
         }
         
 
@@ -440,14 +440,14 @@ public class Player : Character, EventListener<GameEvent> {
         var location3D = new Vector3(location2D.x, 0, location2D.y);
         Vector2Int locationInt = new Vector2Int(Mathf.RoundToInt(location2D.x), Mathf.RoundToInt(location2D.y));
         if (!Shape.ContainsKey(location2D)){
-            prefab = Instantiate(prefab);
-            prefab.transform.SetParent(this.transform);
-            prefab.transform.localPosition = location3D;
+            GameObject block = Instantiate(prefab);
+            block.transform.SetParent(this.transform);
+            block.transform.localPosition = location3D;
             // Set rotation to same as my object
-            prefab.transform.eulerAngles = new Vector3(0, this.transform.eulerAngles.y, 0);
-            BlockGo.Add(prefab, location2D);
-            Shape.Add(location2D, prefab);
-            BlockRecords.Add(locationInt, prefab);
+            block.transform.eulerAngles = new Vector3(0, this.transform.eulerAngles.y, 0);
+            BlockGo.Add(block, location2D);
+            Shape.Add(location2D, block);
+            BlockRecords.Add(locationInt, block);
         }
         updateCamera();
     }

@@ -68,10 +68,10 @@ public class PlayerWithQuickSort : Singleton<Player>
     {
         if (!Application.isPlaying || !enabled)
             return;
-        foreach (var x in blockGrid)
+        foreach (var blockInfo in blockGrid)
         {
-            Gizmos.color = x.occupied ? Color.red : Color.green;
-            Gizmos.DrawWireSphere(transform.TransformPoint(x.localPosition), 0.05f);
+            Gizmos.color = blockInfo.occupied ? Color.red : Color.green;
+            Gizmos.DrawWireSphere(transform.TransformPoint(blockInfo.localPosition), 0.05f);
         }
     }
     void handleMovement()
@@ -85,11 +85,11 @@ public class PlayerWithQuickSort : Singleton<Player>
 
     public void AppendBlocks(Transform center, Transform[] blocks)
     {
-        var sb = blockGrid.OrderBy(p =>
+        var sortedBlocks = blockGrid.OrderBy(p =>
                 Vector3.Distance(transform.TransformPoint(p.localPosition), center.transform.position) + p.localPosition.magnitude);
         for (int i = 0, j = 0; i < 4 && i < blocks.Length; j++)
         {
-            var it = sb.ElementAt(j);
+            var it = sortedBlocks.ElementAt(j);
             if (it.occupied) continue;
             it.occupied = true;
             try { it.blockTransform = blocks[i]; it.blockTransform.SetParent(transform); }
@@ -99,11 +99,11 @@ public class PlayerWithQuickSort : Singleton<Player>
     }
     public void AppendBlocks(Transform center, EnemyBlock[] enemyBlocks)
     {
-        var sb = blockGrid.OrderBy(p =>
+        var sortedBlocks = blockGrid.OrderBy(p =>
                 Vector3.Distance(transform.TransformPoint(p.localPosition), center.transform.position));
         for (int i = 0, j = 0; i < 4 && i < enemyBlocks.Length; j++)
         {
-            var it = sb.ElementAt(j);
+            var it = sortedBlocks.ElementAt(j);
             if (it.occupied) continue;
             it.occupied = true;
             it.blockTransform = enemyBlocks[i].transform; it.blockTransform.SetParent(transform);

@@ -35,7 +35,7 @@ public class SceneController :Singleton<SceneController>{
     /// The separator used both to split a stored list of names in GetScenceInfo and to join the
     /// names in SaveScenceInfo.
     /// </summary>
-    readonly char[] speratorSymbol = new char[] { '|' };
+    readonly char[] separatorSymbol = new char[] { '|' };
     const string sceneInfoKey = "SceneInfo";
 
     private bool sceneChangeFlag = false;
@@ -140,7 +140,7 @@ public class SceneController :Singleton<SceneController>{
 
         // Empty entries are skipped, and each remaining name is loaded additively through
         // LoadSceneAsync.
-        string[] names = temp.Split(speratorSymbol);
+        string[] names = temp.Split(separatorSymbol);
 
         for (int i = 0; i < names.Length; i++)
         {

@@ -57,12 +57,11 @@ public static class Coord2 {
     }
 
     public static float Sin(float value) {
-        // The constant is pi/180 and converts degrees to the radians that Mathf expects.
-        return Mathf.Sin(0.017453292f * value);
+        return Mathf.Sin(Mathf.Deg2Rad * value);
     }
 
     public static float Cos(float value) {
-        return Mathf.Cos(0.017453292f * value);
+        return Mathf.Cos(Mathf.Deg2Rad * value);
     }
 
     //规格化到0 - 360的角度

@@ -229,7 +229,7 @@ public class ArduboyCollection : Singleton<ArduboyCollection>, EventListener<Gam
         yield return new WaitForSeconds(delay);
         if (arduboy != null)
         {
-            var newArduboy = Instantiate(arduboy);
+            Instantiate(arduboy);
         }
     }
 

@@ -52,8 +52,7 @@ public class CameraController: Singleton<CameraController>
         {
             // Rebuilt on every access from the current position, so the box always follows the
             // camera.
-            Bounds bound = new Bounds(transform.position, new Vector3(BoundarySize.x, float.PositiveInfinity, BoundarySize.y));
-            return bound;
+            return new Bounds(transform.position, new Vector3(BoundarySize.x, float.PositiveInfinity, BoundarySize.y));
         }
     }
 

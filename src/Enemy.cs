@@ -106,7 +106,6 @@ public class Enemy : NonPlayerObject
     {
         foreach (var block in Shape)
         {
-            var pos2D = BlockGo[block.Value];
             block.Value.SetActive(false);
             BlockGo.Remove(block.Value);
             Destroy(block.Value);

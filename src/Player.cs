@@ -137,8 +137,7 @@ public class Player : Character, EventListener<GameEvent> {
                 float blockDist = Vector3.Distance(position, pos);
                 if (blockDist < dist){
                     dist = blockDist;
-                    var diff = Project(position) - kvp.Key;
-                    ret = diff;
+                    ret = Project(position) - kvp.Key;
                 }
             }
         }
@@ -173,7 +172,7 @@ public class Player : Character, EventListener<GameEvent> {
     }
 
     public Vector3 AntiProject(Vector2Int i){
-        Vector2 l = new Vector2((float)i.x, (float)i.y);
+        Vector2 l = new Vector2(i.x, i.y);
         l.x = -l.x;
         float angle = transform.rotation.eulerAngles.y;
         l = Quaternion.Euler(0, 0, -angle) * l;
@@ -216,8 +215,7 @@ public class Player : Character, EventListener<GameEvent> {
             Vector3 nextPos = position + new Vector3(key.x, 0, key.y);
             Vector2 shifted = Project(nextPos) + dist;
             shifted.x = -shifted.x;
-            Vector2Int integerShapify = new Vector2Int(Mathf.RoundToInt(shifted.x), Mathf.RoundToInt(shifted.y));
-            ret[i++] = integerShapify;
+            ret[i++] = new Vector2Int(Mathf.RoundToInt(shifted.x), Mathf.RoundToInt(shifted.y));
         } 
         return ret;
     }
@@ -299,7 +297,6 @@ public class Player : Character, EventListener<GameEvent> {
         }
         Enemy e = other.GetComponent<Enemy>();
         Vector2 otherProject = Project(other.transform.position);
-        int enemyBlocks = e.Shape.Count;
         Dictionary<GameObject, Vector2>.KeyCollection enemyB = e.BlockGo.Keys;
         float distUsed;
         Vector3 differenceUsed = new Vector3(0, 0, 0);

@@ -34,7 +34,6 @@ public class PlayerBlock : MonoBehaviour, EventListener<GameEvent> {
         }
         if (other.tag == "EnemyBlock" && player){
             GameObject block = other.gameObject.transform.parent.gameObject;
-            Vector3 pos = block.transform.position;
             // make sure that it's the parent not a created object
             if (block.tag != "Enemy"){
                 Debug.Log("incorrect hiearchy: ", block);

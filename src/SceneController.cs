@@ -136,11 +136,9 @@ public class SceneController :Singleton<SceneController>{
 
     public void GetScenceInfo()
     {
-        string temp = PlayerPrefs.GetString(sceneInfoKey);
-
         // Empty entries are skipped, and each remaining name is loaded additively through
         // LoadSceneAsync.
-        string[] names = temp.Split(separatorSymbol);
+        string[] names = PlayerPrefs.GetString(sceneInfoKey).Split(separatorSymbol);
 
         for (int i = 0; i < names.Length; i++)
         {

@@ -15,7 +15,7 @@ public class TextSwitcher : MonoBehaviour
     private void Start()
     {
         // Looks on this object first, then falls back to its children.
-        tmPro = GetComponent<TextMeshProUGUI>(); ;
+        tmPro = GetComponent<TextMeshProUGUI>();
         if (!tmPro)
             tmPro = GetComponentInChildren<TextMeshProUGUI>();
     }

@@ -47,7 +47,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job19_ConsoleButtons_PointerPressHoldsUntilMouseUp()
+    public void ConsoleButtons_PointerPressHoldsUntilMouseUp()
     {
         BuildGame();
         var up = GameScene.Find("upArrow");
@@ -91,7 +91,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job20_ConsoleRow_KeysSlideConsolesAndCurrentFollows()
+    public void ConsoleRow_KeysSlideConsolesAndCurrentFollows()
     {
         BuildGame();
         var row = Row;
@@ -130,7 +130,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job21_SecretCode_StartsEasterEgg_AllHeldReleasesAndRecounts()
+    public void SecretCode_StartsEasterEgg_AllHeldReleasesAndRecounts()
     {
         BuildGame();
         var m = Mitaro();
@@ -165,7 +165,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job22_MenuFades_ByNameThroughUIManagerAndArduboyUI()
+    public void MenuFades_ByNameThroughUIManagerAndArduboyUI()
     {
         BuildGame();
         var pause = Group("Pause Menu");
@@ -272,7 +272,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job23_CameraLock_OnlyArduboyUILeavesStartMenu()
+    public void CameraLock_OnlyArduboyUILeavesStartMenu()
     {
         BuildGame();
         var ui = Find<UIManager>("Canvas");
@@ -284,7 +284,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job24_MoreGames_OpensAddress()
+    public void MoreGames_OpensAddress()
     {
         BuildGame();
         Find<UIManager>("Canvas").GotoMoreGames();
@@ -293,7 +293,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job25_TextSwitcher_StepsTextsAndQuitsOnlyAfterLast()
+    public void TextSwitcher_StepsTextsAndQuitsOnlyAfterLast()
     {
         BuildGame();
         var t = Find<TextSwitcher>("Title Button");
@@ -313,7 +313,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job26_ScoreCountUp_OneTickPerNumber()
+    public void ScoreCountUp_OneTickPerNumber()
     {
         GameScene.Build();
         var score = Find<ScoreDisplay>("Score");
@@ -333,7 +333,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job27_Camera_FollowsTargetRisesWithBlocksAndBounds()
+    public void Camera_FollowsTargetRisesWithBlocksAndBounds()
     {
         BuildGame();
         var cam = Find<CameraController>("Main Camera");
@@ -355,7 +355,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job28_Cursor_SwitchesOverColliderAndRestores()
+    public void Cursor_SwitchesOverColliderAndRestores()
     {
         BuildGame();
         EngineHost.SetMousePosition(ScreenPoint(GameScene.Find("Screen").transform.position));
@@ -367,7 +367,7 @@ public class ConsolesAndMenusTests : EngineTest
     }
 
     [Fact]
-    public void Job29_ObjectRotator_DragOnEmptySpaceSpinsThenEasesBack()
+    public void ObjectRotator_DragOnEmptySpaceSpinsThenEasesBack()
     {
         BuildGame();
         var row = GameScene.Find("Consoles").transform;

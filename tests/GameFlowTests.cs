@@ -54,7 +54,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job1_Boot_MakesNewDataRaisesTitleAndLoadsLevel()
+    public void Boot_MakesNewDataRaisesTitleAndLoadsLevel()
     {
         new Ear { To = heard }.EventStartListening();
         BuildGame();
@@ -66,7 +66,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job2_StartGame_HidesMenusFocusesConsolesAndBeginsWaves()
+    public void StartGame_HidesMenusFocusesConsolesAndBeginsWaves()
     {
         Started();
         Assert.Equal(new[] { "Play" }, heard);
@@ -82,7 +82,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job3_PauseAndResume_EscapeEasesTimeToZeroAndBack()
+    public void PauseAndResume_EscapeEasesTimeToZeroAndBack()
     {
         Started();
         Press(KeyCode.Escape);
@@ -100,7 +100,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job4_GameOver_BoundaryClearsPlayfieldAndShowsScore()
+    public void GameOver_BoundaryClearsPlayfieldAndShowsScore()
     {
         var player = Started();
         Press(KeyCode.E);
@@ -132,7 +132,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job5_Restart_ResetsScoreAndLetsPlayerMoveAgain()
+    public void Restart_ResetsScoreAndLetsPlayerMoveAgain()
     {
         var player = Started();
         EngineHost.SetKey(KeyCode.RightArrow, true);
@@ -148,7 +148,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job6_QuitGame_QuitsAndSavesDataTheNextBootLoads()
+    public void QuitGame_QuitsAndSavesDataTheNextBootLoads()
     {
         BuildGame();
         Data.highScore = 12;
@@ -172,7 +172,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job7_Scenes_LoadUnloadRaiseEventsAndSavedListLoadsBack()
+    public void Scenes_LoadUnloadRaiseEventsAndSavedListLoadsBack()
     {
         var sc = Scenes();
         int called = 0;
@@ -243,7 +243,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job8_GameData_PlayerDataBehaviourHandsItsDataOrTakesLoadedOne()
+    public void GameData_PlayerDataBehaviourHandsItsDataOrTakesLoadedOne()
     {
         BuildGame();
         Assert.Same(Data, GameData.current.playerData);

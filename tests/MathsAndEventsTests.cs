@@ -16,7 +16,7 @@ public class MathsAndEventsTests : EngineTest
     }
 
     [Fact]
-    public void Job36_Maths_Coord2_Tetromino_Quicksort()
+    public void Maths_Coord2_Tetromino_Quicksort()
     {
         Assert.Equal(90f, Coord2.AngleTo(Vector2.zero, Vector2.up), 3);
         Assert.Equal(270f, Coord2.To360(Coord2.AngleOf(new Vector3(0, 5, -1))), 3);
@@ -30,7 +30,7 @@ public class MathsAndEventsTests : EngineTest
     }
 
     [Fact]
-    public void Job38_EventBus_DeliversEachEventToEveryListenerInOrder()
+    public void EventBus_DeliversEachEventToEveryListenerInOrder()
     {
         var first = new Recorder("a");
         var second = new Recorder("b");
@@ -43,7 +43,7 @@ public class MathsAndEventsTests : EngineTest
     }
 
     [Fact]
-    public void Job8_SaveManager_SavesAndLoadsGameData_NullWithoutFile()
+    public void SaveManager_SavesAndLoadsGameData_NullWithoutFile()
     {
         Assert.Null(SaveManager.Load("gameData.gd", "SaveManager"));
         SaveManager.Save(new GameData { playerData = new PlayerData("ada", 42) }, "gameData.gd", "SaveManager");

@@ -28,7 +28,7 @@ public class PlayerCombatTests : EngineTest
     static Bullet Shoot(Vector2 block) => Generator.CreateBullet(P.Shape[block].transform.position.ToVec2(), Vector2.zero, Vector2.zero);
 
     [Fact]
-    public void Job9_PlayerBody_TCoreOfCoreBlocks_ZoomFollowsBlockCount()
+    public void PlayerBody_TCoreOfCoreBlocks_ZoomFollowsBlockCount()
     {
         BuildGame();
         Assert.Equal(new[] { new Vector2(0, 0), new Vector2(-1, 0), new Vector2(1, 0), new Vector2(0, 1) }, Keys("PlayerCoreBlock"));
@@ -42,7 +42,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job10_MoveAndTurn_AxesMoveOnlyWhileEnabled_MouseXTurns()
+    public void MoveAndTurn_AxesMoveOnlyWhileEnabled_MouseXTurns()
     {
         BuildGame();
         EngineHost.SetKey(KeyCode.D, true);
@@ -81,7 +81,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job11_Capture_TouchingEnemySnapsOnAsArmourAndIsCleared()
+    public void Capture_TouchingEnemySnapsOnAsArmourAndIsCleared()
     {
         BuildGame();
         var e = Spawn(0, 2.1f, vz: -3);
@@ -108,7 +108,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job12_Clear_SurroundedBlockRemovesRingAndFiresBullets()
+    public void Clear_SurroundedBlockRemovesRingAndFiresBullets()
     {
         BuildGame();
         Armour((-1, 1), (1, 1), (-1, -1), (0, -1), (1, -1));
@@ -133,7 +133,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job13_Damage_EnemyBulletOnArmourRemovesItAndScores()
+    public void Damage_EnemyBulletOnArmourRemovesItAndScores()
     {
         BuildGame();
         Armour((2, 0), (3, 0));
@@ -162,7 +162,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job14_ShootBack_PlayerBulletHidesEnemyBlockAndScores_EventsClearBullets()
+    public void ShootBack_PlayerBulletHidesEnemyBlockAndScores_EventsClearBullets()
     {
         BuildGame();
         var e = Spawn(0, 10);
@@ -179,7 +179,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job15_Enemies_WaveSpawnsFallingEnemiesAfterStart()
+    public void Enemies_WaveSpawnsFallingEnemiesAfterStart()
     {
         BuildGame();
         Find<GameManagerBehaviour>("Start Button").StartGame();
@@ -227,7 +227,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job16_Turrets_AimedTurretFiresAtPlayerEveryInterval()
+    public void Turrets_AimedTurretFiresAtPlayerEveryInterval()
     {
         BuildGame();
         Spawn(0, 10, turret: ST.singleAim, interval: 0.5f);
@@ -257,7 +257,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job17_Homing_VelocityPointsAtPlayerByDefault()
+    public void Homing_VelocityPointsAtPlayerByDefault()
     {
         BuildGame();
         var t = new GameObject("Homer").AddComponent<TrackingMovement>();
@@ -280,7 +280,7 @@ public class PlayerCombatTests : EngineTest
     }
 
     [Fact]
-    public void Job18_GridPlayer_GridMovesFacesMouseAndAppendsNearest()
+    public void GridPlayer_GridMovesFacesMouseAndAppendsNearest()
     {
         PlayerWithQuickSort g = null;
         EngineHost.LoadScene(() => g = GameScene.Make("Grid", null, typeof(PlayerWithQuickSort)).GetComponent<PlayerWithQuickSort>());

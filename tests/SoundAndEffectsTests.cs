@@ -24,7 +24,7 @@ public class SoundAndEffectsTests : EngineTest
     static string[] Sounds() => Nodes().Select(n => n.audioClip.name).ToArray();
 
     [Fact]
-    public void Job30_Music_ChangeMusicCrossFadesBetweenSources()
+    public void Music_ChangeMusicCrossFadesBetweenSources()
     {
         Music();
         Assert.Equal("Theme:100", Heard());
@@ -108,7 +108,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job31_SoundEffects_PlayClipThroughPooledNodeThatFreesItself()
+    public void SoundEffects_PlayClipThroughPooledNodeThatFreesItself()
     {
         BuildGame();
         var forward = GameScene.Find("AudioManager").AddComponent<AudioManagerBehaviour>();
@@ -160,7 +160,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job32_EffectTiming_OscillatorSwingsAndParticlesEmit()
+    public void EffectTiming_OscillatorSwingsAndParticlesEmit()
     {
         Oscillator o = null;
         ParticleEffect p = null;
@@ -248,7 +248,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job33_RippleGrowsThenHides_AutoVibratorShakesEveryIntervalAndSettles()
+    public void RippleGrowsThenHides_AutoVibratorShakesEveryIntervalAndSettles()
     {
         var (r, v) = Shakers(0.2f);
         EngineHost.Step(0.1f);
@@ -286,7 +286,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job34_Wheel_ArrowsTorqueAndClampedSpinGoesToShader()
+    public void Wheel_ArrowsTorqueAndClampedSpinGoesToShader()
     {
         ExampleWheelController w = null;
         EngineHost.LoadScene(() =>
@@ -310,7 +310,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job35_MaterialFactory_CachesPerShaderAndDisposeDestroys()
+    public void MaterialFactory_CachesPerShaderAndDisposeDestroys()
     {
         const string bloom = "Hidden/Post FX/Bloom";
         EngineHost.RegisterShader(bloom);
@@ -332,7 +332,7 @@ public class SoundAndEffectsTests : EngineTest
     }
 
     [Fact]
-    public void Job37_ObjectPools_HandOutByNameAndTag()
+    public void ObjectPools_HandOutByNameAndTag()
     {
         BuildGame();
         var pools = Find<ObjectPoolManager>("ObjectPoolManager");

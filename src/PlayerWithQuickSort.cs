@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 
@@ -92,8 +91,7 @@ public class PlayerWithQuickSort : Singleton<Player>
             var it = sortedBlocks.ElementAt(j);
             if (it.occupied) continue;
             it.occupied = true;
-            try { it.blockTransform = blocks[i]; it.blockTransform.SetParent(transform); }
-            catch (IndexOutOfRangeException) { Debug.Log("index: " + i); }
+            it.blockTransform = blocks[i]; it.blockTransform.SetParent(transform);
             i++;
         }
     }

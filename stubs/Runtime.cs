@@ -160,9 +160,7 @@ namespace UnityEngine
             {
                 if (!i.owner || !i.owner.gameObject.activeInHierarchy) continue;
                 if (i.repeat > 0) i.due += System.Math.Max(i.repeat, Time.deltaTime); else Invokes.Remove(i);
-                var m = i.owner.GetType().GetMethod(i.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, SysType.EmptyTypes, null);
-                try { m?.Invoke(i.owner, null); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                Call(i.owner, i.method);
             }
             Coroutine.Tick();
             Broadcast("LateUpdate");

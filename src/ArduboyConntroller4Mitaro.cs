@@ -65,8 +65,8 @@ public class ArduboyConntroller4Mitaro : ArduboyController
                     {
                         if (button.hold)
                         {
-                            // Each case is a distinct name, so numMatched reaches 6 only when the six
-                            // held buttons are exactly the accepted six.
+                            // Each case is a distinct name, so numMatched reaches 6 only when the
+                            // six held buttons are exactly the accepted six.
                             switch (button.ButtonName)
                             {
                                 case "0_1":
